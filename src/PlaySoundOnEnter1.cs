@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays its audio source whenever any collider enters the trigger.
+/// </summary>
+public class PlaySoundOnEnter1 : MonoBehaviour
+{
+    AudioSource source;
+    Collider2D soundTrigger;
+
+    private void Awake()
+    {
+        source = GetComponent<AudioSource>();
+        soundTrigger = GetComponent<Collider2D>();
+    }
+
+    private void OnTriggerEnter2D(Collider2D collider)
+    {
+        source.Play();
+    }
+}

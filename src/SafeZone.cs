@@ -17,6 +17,7 @@ public class SafeZone : MonoBehaviour
         {
             isSafe = true;
             Debug.Log("Player entered a safe zone. isSafe = " + isSafe);
+            onEnter.Invoke();
         }
     }
 
@@ -28,6 +29,7 @@ public class SafeZone : MonoBehaviour
             // zone collider.
             isSafe = false;
             Debug.Log("Player exited a safe zone.");
+            onExit.Invoke();
         }
     }
 }

@@ -157,7 +157,7 @@ namespace UnityEngine.SceneManagement
             if (sceneName == null) return;
             if (!builders.TryGetValue(sceneName, out var build))
             {
-                Debug.LogError($"Scene '{sceneName}' couldn't be loaded: no scene was registered under that name.");
+                Console.Error.WriteLine($"Scene '{sceneName}' couldn't be loaded: no scene was registered under that name.");
                 return;
             }
             Engine.Clear();

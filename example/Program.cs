@@ -28,8 +28,9 @@ public static class Program
         {
             if (waitFor() && input.MoveNext()) waitFor = input.Current;
             Engine.Step(1f / 60f);
+            if (frame % 60 != 0) continue;
             var player = Find<PlayerHealth>();
-            if (frame % 60 == 0) Debug.Log($"-- {SceneManager.GetActiveScene().name}" + (player == null ? ""
+            Debug.Log($"-- {SceneManager.GetActiveScene().name}" + (player == null ? ""
                 : $": player at {player.transform.position}, health {player.currentHealth}; guard {Find<Guard>().state}"));
         }
         return quit ? 0 : 1;

@@ -211,7 +211,7 @@ namespace UnityEngine
             frame++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            var behaviours = objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToArray();
+            var behaviours = All<MonoBehaviour>();
             foreach (var b in behaviours.Where(b => b.enabled && !b.started))
             {
                 b.started = true;
@@ -247,6 +247,9 @@ namespace UnityEngine
             routines.Clear();
             Physics2D.contacts.Clear();
         }
+
+        /// <summary>Every component of that type on the scene's objects, in order.</summary>
+        internal static T[] All<T>() => objects.SelectMany(o => o.components).OfType<T>().ToArray();
 
         static void SendAll(IEnumerable<MonoBehaviour> behaviours, string message)
         {

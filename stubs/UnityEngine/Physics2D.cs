@@ -68,15 +68,13 @@ namespace UnityEngine
     {
         internal static readonly HashSet<(BoxCollider2D, BoxCollider2D)> contacts = new HashSet<(BoxCollider2D, BoxCollider2D)>();
 
-        static BoxCollider2D[] Colliders => Engine.objects.SelectMany(o => o.components).OfType<BoxCollider2D>().ToArray();
-
         /// <summary>The nearest box along the ray within distance whose layer is in the mask.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             direction = direction.normalized;
             var hit = new RaycastHit2D();
             float nearest = distance;
-            foreach (var box in Colliders.Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
+            foreach (var box in Engine.All<BoxCollider2D>().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
             {
                 if (box.Cast(origin, direction) is float t && t <= nearest)
                 {
@@ -90,12 +88,12 @@ namespace UnityEngine
         /// <summary>Moves the bodies, sends trigger enter and exit messages, then the mouse-down message.</summary>
         internal static void Step()
         {
-            foreach (var body in Engine.objects.SelectMany(o => o.components).OfType<Rigidbody2D>().ToArray())
+            foreach (var body in Engine.All<Rigidbody2D>())
             {
                 body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
             }
 
-            var colliders = Colliders;
+            var colliders = Engine.All<BoxCollider2D>();
             var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
             for (int i = 0; i < colliders.Length; i++)
             {

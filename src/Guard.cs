@@ -79,7 +79,8 @@ public class Guard : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the last started coroutine is tracked, so CustomStopCoroutine stops just that one.
+    /// Only the last started coroutine is tracked; CustomStopCoroutine stops it with the moves and
+    /// turns nested in it.
     /// </summary>
     void CustomStartCoroutine(IEnumerator routine, string coroutineName)
     {
@@ -93,7 +94,7 @@ public class Guard : MonoBehaviour
         if (currentCoroutine != null)
         {
             Debug.Log("Stoping " + currentCoroutineName);
-            StopCoroutine(currentCoroutine);
+            StopAllCoroutines();
         }
     }
 
@@ -183,7 +184,8 @@ public class Guard : MonoBehaviour
         var angleSpeedStep = Mathf.Abs(turnSpeed / angle);
         var t = 0f;
 
-        while (Vector3.Dot(dirToLookTarget, transform.up) < 0.9999999f)
+        // Ends within about a quarter of a degree, so float rounding cannot keep the turn going.
+        while (Vector3.Dot(dirToLookTarget, transform.up) < 0.99999f)
         {
             t += angleSpeedStep;
             transform.up = Vector3.Slerp(prevDir, dirToLookTarget, t);
@@ -357,9 +359,10 @@ public class Guard : MonoBehaviour
 
     public void LostVisionOfPlayer()
     {
-        // Patrol resumes only from the search state after followTime seconds without a sighting.
+        // Patrol resumes from the search state, or from a hit the player got away from, after
+        // followTime seconds without a sighting.
         timeSinceLastSighting += Time.deltaTime;
-        if (timeSinceLastSighting >= followTime && state == GuardState.SearchPatterning)
+        if (timeSinceLastSighting >= followTime && (state == GuardState.SearchPatterning || state == GuardState.DealingDamage))
         {
             CustomStopCoroutine();
             Debug.Log("Returning to patrol, it had to be a wind.");

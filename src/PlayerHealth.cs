@@ -31,9 +31,8 @@ public class PlayerHealth : MonoBehaviour
 
         healthBar?.SetHealth(currentHealth);
 
-        // Fires every time damage lands while health is zero or below, not only on the first
-        // death.
-        if (currentHealth <= 0)
+        // Fires on the first death only, not again on later hits.
+        if (currentHealth <= 0 && !isDead)
         {
             isDead = true;
             Debug.Log("Player is dead.");

@@ -109,6 +109,10 @@ public class PhysicsTests : SceneTest
         Assert.Equal(90, player.currentHealth);
         Play(20);
         Assert.Equal(80, player.currentHealth);
+
+        guard.damageAmount = 80;
+        Play(500);
+        Assert.Equal((true, Guard.GuardState.Patrolling), (player.isDead, guard.state));
     }
 
     [Fact]

@@ -107,6 +107,8 @@ public class ScriptTests : SceneTest
         Assert.Equal((70, 70f, false, 0), (health.currentHealth, bar.slider.value, health.isDead, deaths));
         health.TakeDamage(70);
         Assert.Equal((0, 0f, true, 1), (health.currentHealth, bar.slider.value, health.isDead, deaths));
+        health.TakeDamage(10);
+        Assert.Equal(1, deaths);
     }
 
     [Fact]

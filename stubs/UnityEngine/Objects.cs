@@ -140,13 +140,18 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            var coroutine = new Coroutine(routine);
+            var coroutine = new Coroutine(routine) { owner = this };
             Engine.routines.Add(coroutine);
             coroutine.Advance();
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine) => routine.Stop();
+        public void StopCoroutine(Coroutine routine) => routine.Stop(false);
+
+        public void StopAllCoroutines()
+        {
+            foreach (var routine in Engine.routines.Where(r => r.owner == this)) routine.Stop(true);
+        }
     }
 
     public sealed class Coroutine
@@ -155,13 +160,17 @@ namespace UnityEngine
         internal readonly int frame = Engine.frame;
         internal float resumeTime;
         internal bool done;
+        internal MonoBehaviour owner;
 
         internal Coroutine(IEnumerator routine) { stack.Push(routine); }
 
-        internal void Stop()
+        /// <summary>As in Unity, the routines it yielded run on as coroutines of their own unless all are stopped.</summary>
+        internal void Stop(bool all)
         {
-            done = true;
+            var nested = all ? new IEnumerator[0] : stack.Reverse().Skip(1).ToArray();
             stack.Clear();
+            foreach (var routine in nested) stack.Push(routine);
+            done = stack.Count == 0;
         }
 
         /// <summary>Runs to the next yield; a yielded IEnumerator runs nested, its parent going on when it ends.</summary>

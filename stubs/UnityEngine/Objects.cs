@@ -146,11 +146,9 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine) => routine.Stop(false);
-
         public void StopAllCoroutines()
         {
-            foreach (var routine in Engine.routines.Where(r => r.owner == this)) routine.Stop(true);
+            foreach (var routine in Engine.routines.Where(r => r.owner == this)) routine.Stop();
         }
     }
 
@@ -164,13 +162,10 @@ namespace UnityEngine
 
         internal Coroutine(IEnumerator routine) { stack.Push(routine); }
 
-        /// <summary>As in Unity, the routines it yielded run on as coroutines of their own unless all are stopped.</summary>
-        internal void Stop(bool all)
+        internal void Stop()
         {
-            var nested = all ? new IEnumerator[0] : stack.Reverse().Skip(1).ToArray();
+            done = true;
             stack.Clear();
-            foreach (var routine in nested) stack.Push(routine);
-            done = stack.Count == 0;
         }
 
         /// <summary>Runs to the next yield; a yielded IEnumerator runs nested, its parent going on when it ends.</summary>

@@ -30,8 +30,8 @@ public class Guard : MonoBehaviour
 
     private float chaseTimer;
     private float timeSinceLastSighting;
-    private Vector3 lastPlayerPostion;
-    private Vector3 lastAccessPostion;
+    private Vector3 lastPlayerPosition;
+    private Vector3 lastStopPosition;
     private Coroutine currentCoroutine;
     private string currentCoroutineName;
 
@@ -220,7 +220,7 @@ public class Guard : MonoBehaviour
         ShowPath(searchPattern);
 
         Gizmos.color = Color.yellow;
-        Gizmos.DrawWireSphere(lastAccessPostion, 2f);
+        Gizmos.DrawWireSphere(lastStopPosition, 2f);
 
     }
 
@@ -244,7 +244,7 @@ public class Guard : MonoBehaviour
         // Resets the lost-sight timer and refreshes the target every sighting; a new chase starts
         // only when not already chasing.
         timeSinceLastSighting = 0;
-        lastPlayerPostion = playerPosition;
+        lastPlayerPosition = playerPosition;
         chaseTimer = chaseDuration;
 
         if (state != GuardState.Chasing)
@@ -264,10 +264,10 @@ public class Guard : MonoBehaviour
         searchPattern.transform.localPosition = Vector3.zero;
         searchPattern.transform.up = transform.up;
 
-        var moveTowardsPlayer = MoveTowards(lastPlayerPostion);
-        var playerIsCloseByle = Vector3.Distance(player.transform.position, transform.position) < dangerDistance;
+        var moveTowardsPlayer = MoveTowards(lastPlayerPosition);
+        var playerIsCloseBy = Vector3.Distance(player.transform.position, transform.position) < dangerDistance;
 
-        var turnToPlayer = playerIsCloseByle ? TurnToFace(player.transform.position) : TurnToFace(lastPlayerPostion);
+        var turnToPlayer = playerIsCloseBy ? TurnToFace(player.transform.position) : TurnToFace(lastPlayerPosition);
 
         while (state == GuardState.Chasing)
         {
@@ -276,24 +276,24 @@ public class Guard : MonoBehaviour
             moveTowardsPlayer.MoveNext();
             turnToPlayer.MoveNext();
 
-            var diff = lastPlayerPostion - transform.position;
+            var diff = lastPlayerPosition - transform.position;
             // Point half the danger distance short of the last seen position, so the guard stops
             // near rather than on it.
-            var stupidPos = transform.position + diff.normalized * (diff.magnitude - dangerDistance * .5f);
-            lastAccessPostion = stupidPos;
+            var stopPosition = transform.position + diff.normalized * (diff.magnitude - dangerDistance * .5f);
+            lastStopPosition = stopPosition;
 
             // The chase ends when the guard is already at that stop point.
-            if (Vector3.Distance(stupidPos, transform.position) < 0.001f)
+            if (Vector3.Distance(stopPosition, transform.position) < 0.001f)
             {
                 break;
             }
 
             timeSinceLastSighting = 0;
-            playerIsCloseByle = Vector3.Distance(player.transform.position, transform.position) < dangerDistance;
+            playerIsCloseBy = Vector3.Distance(player.transform.position, transform.position) < dangerDistance;
             // The move and turn are rebuilt each frame toward fresh targets, so neither needs to
             // finish.
-            moveTowardsPlayer = MoveTowards(stupidPos);
-            turnToPlayer = playerIsCloseByle ? TurnToFace(player.transform.position) : TurnToFace(lastPlayerPostion);
+            moveTowardsPlayer = MoveTowards(stopPosition);
+            turnToPlayer = playerIsCloseBy ? TurnToFace(player.transform.position) : TurnToFace(lastPlayerPosition);
 
 
             yield return null;
@@ -312,9 +312,7 @@ public class Guard : MonoBehaviour
         {
             Debug.Log("Wait start");
             state = GuardState.Waiting;
-            var turnAround = TurnAround();
-
-            yield return turnAround;
+            yield return TurnAround();
 
             Debug.Log("Wait end");
             StartSearch();

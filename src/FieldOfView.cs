@@ -25,7 +25,7 @@ public class FieldOfView : MonoBehaviour
         Vector3 origin = Vector3.zero;
         // Guard position in world space, used to turn ray hit points into positions relative to
         // the guard.
-        Vector2 previousOrigin = new Vector2(guard.transform.position.x, guard.transform.position.y);
+        Vector2 guardPosition = new Vector2(guard.transform.position.x, guard.transform.position.y);
 
         origin.z = 0;
 
@@ -54,7 +54,7 @@ public class FieldOfView : MonoBehaviour
 
         for (int i = 0; i <= rayCount; i++)
         {
-            Vector3 globalTarget;
+            Vector3 localTarget;
 
             Vector3 direction = GetVectorFromAngle(currentAngle, isometricDistortion);
 
@@ -69,12 +69,12 @@ public class FieldOfView : MonoBehaviour
             {
                 // Vertices are local to this object, which is moved to the guard below, so
                 // unblocked rays end at origin plus the offset.
-                globalTarget = (origin + direction * viewDistance);
+                localTarget = origin + direction * viewDistance;
             }
             else
             {
                 // Converts the world-space hit point to a guard-relative vertex.
-                globalTarget = -previousOrigin + raycastHit2D.point;
+                localTarget = -guardPosition + raycastHit2D.point;
 
                 var player = raycastHit2D.collider.GetComponent<PlayerHealth>();
                 // A ray stopped by the living player counts as a sighting; a dead player is
@@ -86,7 +86,7 @@ public class FieldOfView : MonoBehaviour
                 }
 
             }
-            vertices[vertexIndex] = globalTarget;
+            vertices[vertexIndex] = localTarget;
 
             // The first ray has no previous edge vertex, so triangles start from the second ray.
             if (i > 0)

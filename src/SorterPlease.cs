@@ -34,17 +34,17 @@ public class SorterPlease : MonoBehaviour
         var transformToUse = sortTransform == null ? transform : sortTransform;
 
         // Multiplying by 100 keeps centimetre differences, e.g. y 1.23 gives order -123.
-        var spriteRendererValue = -Mathf.RoundToInt(transformToUse.position.y * 100);
+        var sortingOrder = -Mathf.RoundToInt(transformToUse.position.y * 100);
 
 
         if (sortingGroup != null)
         {
-            sortingGroup.sortingOrder = spriteRendererValue;
+            sortingGroup.sortingOrder = sortingOrder;
         }
 
         if (spriteRenderer != null)
         {
-            spriteRenderer.sortingOrder = spriteRendererValue;
+            spriteRenderer.sortingOrder = sortingOrder;
         }
     }
 }

@@ -43,7 +43,7 @@ public class BottleThrow : MonoBehaviour
         // The bottle object is never destroyed here; it stays at the end point after the loop.
         while (Vector3.Distance(bottle.transform.position, end) > 0.001f)
         {
-            bottle.transform.position = (Vector3.MoveTowards(bottle.transform.position, end, Time.deltaTime * bottleSpeed));
+            bottle.transform.position = Vector3.MoveTowards(bottle.transform.position, end, Time.deltaTime * bottleSpeed);
 
             yield return null;
         }

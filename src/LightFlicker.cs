@@ -27,7 +27,7 @@ public class LightFlicker : MonoBehaviour
         float noiseX = Mathf.PerlinNoise(point.x, point.y);
         float noiseY = Mathf.PerlinNoise(point.x + 620.2f, point.y);
 
-        transform.localPosition = localPos + (new Vector3(noiseX - .5f, noiseY - .5f, 0)) * intensity;
+        transform.localPosition = localPos + new Vector3(noiseX - .5f, noiseY - .5f, 0) * intensity;
         // Inner radius stays between half and all of the outer radius, because noise lies roughly
         // in 0 to 1.
         light2D.pointLightInnerRadius = light2D.pointLightOuterRadius - (light2D.pointLightOuterRadius * noiseX * .5f);
